@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using DirectShowLib;
+using System.Diagnostics.Contracts;
+
+namespace ElveTec.DXLib
+{
+    /// <summary>
+    /// 既存の <see cref="DXLibAudioRenderer"/> に対する内部メソッド用ヘルパークラスです。
+    /// </summary>
+    public static class DXLibAudioRendererHelper
+    {
+        public static DsDevice GetDevice(DXLibAudioRenderer Renderer)
+        { return Renderer.Device; }
+    }
+}
