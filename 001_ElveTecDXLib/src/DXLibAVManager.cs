@@ -293,6 +293,7 @@ namespace ElveTec.DXLib
             DXLibFadeData SlowToZero = new DXLibFadeData(0.2f, 1f, 30);
             DXLibFadeData Slow = new DXLibFadeData(0f, 0.2f, 40);
 
+            _Audio.Play();
             _Audio.AudioFade(1.0f, new DXLibFadeData[] { Slow, SlowToZero });
         }
 

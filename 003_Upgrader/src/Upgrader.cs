@@ -53,8 +53,8 @@ namespace Upgrader
             _BackupFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), FolderName);
             Directory.CreateDirectory(_BackupFolder);
 
-            GenericLicensing orig = new GenericLicensing(new KeyStoreMyDocs("MediaStar"));
-            GenericLicensing backup = new GenericLicensing(new KeyStoreMyDocs(FolderName));
+            GenericLicensing orig = new GenericLicensing(new KeyStoreMyDocs("License.txt", "MediaStar"));
+            GenericLicensing backup = new GenericLicensing(new KeyStoreMyDocs("License.txt", FolderName));
             backup.LicenseKey = orig.LicenseKey;
         }
 

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ElveTec.DXLib;
+using Xunit;
+
+namespace ElveTec.Tests
+{
+    public class DXLibWaveformTests
+    {
+        private static AudioWaveformLoader Load(string FileName)
+        {
+            AudioWaveformLoader Loader = new AudioWaveformLoader(FileName);
+            Loader.ShowDialog();
+            return Loader;
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void LoaderBuildsPeaksPerHundredthThatRoundTripThroughPeakFile(short Channels)
+        {
+            // 2 s at 8000 Hz: hundredth s of 80 frames holds left values s*10 .. s*10+79 and right = -left.
+            short[] Samples = new short[16000 * Channels];
+            List<DXLibAudioWaveformSample> Expected = new List<DXLibAudioWaveformSample>();
+            for (int Frame = 0; Frame < 16000; Frame++)
+            {
+                short Value = (short)(Frame / 80 * 10 + Frame % 80);
+                Samples[Frame * Channels] = Value;
+                if (Channels == 2)
+                    Samples[Frame * 2 + 1] = (short)-Value;
+            }
+            for (short Slice = 0; Slice < 200; Slice++)
+            {
+                short Min = (short)(Slice * 10), Max = (short)(Slice * 10 + 79);
+                Expected.Add(Channels == 2 ? new DXLibAudioWaveformSample(Min, Max, (short)-Max, (short)-Min) : new DXLibAudioWaveformSample(Min, Max, Min, Max));
+            }
+
+            using (AudioWaveformLoader Loader = Load(MediaFiles.Wav(Path.GetTempFileName(), Channels, 8000, Samples)))
+            {
+                Assert.Equal(DialogResult.OK, Loader.DialogResult);
+                ProgressBar Progress = Loader.Controls.OfType<ProgressBar>().Single();
+                Assert.Equal(Progress.Maximum, Progress.Value);
+                Assert.Equal(Expected, Loader.Peaks);
+
+                string PeakFile = Path.GetTempFileName();
+                new DXLibAudioWaveformFileWriter(PeakFile).Write(Loader.Peaks);
+                Assert.Equal(Expected, new DXLibAudioWaveformFileReader(PeakFile).Read());
+            }
+        }
+
+        [Fact]
+        public void LoaderCancelsForAFileThatIsNotAudio()
+        {
+            string Text = Path.GetTempFileName();
+            File.WriteAllText(Text, "not audio");
+            using (AudioWaveformLoader Loader = Load(Text))
+            {
+                Assert.Equal(DialogResult.Cancel, Loader.DialogResult);
+                Assert.Null(Loader.Peaks);
+            }
+        }
+    }
+}
