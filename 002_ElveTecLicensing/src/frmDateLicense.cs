@@ -19,7 +19,7 @@ namespace ElveTec.Licensing
         void cmdOK_Click(object sender, EventArgs e)
         {
             DateLicense.WriteLicenseDate(Application.ProductName, this.txtKey.Text);
-//M
+            DateLicense.WriteRunDate(Application.ProductName);
             this.Close();
         }
 
