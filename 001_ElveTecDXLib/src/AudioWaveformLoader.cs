@@ -76,6 +76,7 @@ namespace ElveTec.DXLib
             catch
             {
                 _Peaks = null;
+                _WaveformThread = null;
                 this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 this.BeginInvoke(new Action(Close));
             }

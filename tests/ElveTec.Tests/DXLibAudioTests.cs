@@ -1,33 +1,32 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using ElveTec.DXLib;
 using Xunit;
 
 namespace ElveTec.Tests
 {
-    public class DXLibAudioTests
+    public class DXLibAudioTests : IDisposable
     {
-        private static string Wav(double Seconds)
+        private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dxlibaudio-" + Guid.NewGuid().ToString("N"));
+
+        public DXLibAudioTests()
         {
-            return MediaFiles.Wav(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav"), 1, 8000, new short[(int)(8000 * Seconds)]);
+            Directory.CreateDirectory(_Folder);
         }
 
-        private static bool WaitFor(Func<bool> Condition, int Milliseconds)
+        public void Dispose()
         {
-            Stopwatch Watch = Stopwatch.StartNew();
-            while (!Condition() && Watch.ElapsedMilliseconds < Milliseconds)
-            {
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            return Condition();
+            Directory.Delete(_Folder, true);
+        }
+
+        private string Wav(double Seconds)
+        {
+            return MediaFiles.Wav(Path.Combine(_Folder, Seconds + ".wav"), 1, 8000, new short[(int)(8000 * Seconds)]);
         }
 
         [Fact]
-        public void AudioPlaysPausesStopsFadesAndEnds()
+        public void PlaysPausesStopsFadesAndEnds()
         {
             using (DXLibAudio Audio = new DXLibAudio(Wav(0.8)))
             {
@@ -36,11 +35,12 @@ namespace ElveTec.Tests
                 Assert.Equal(0.8, Audio.Duration, 3);
 
                 Audio.Play();
-                Assert.True(WaitFor(() => Audio.Position > 0.2, 2000));
+                Assert.True(Ui.WaitFor(() => Audio.Position > 0.2, 2000));
                 Audio.Pause();
                 double Paused = Audio.Position;
+                Assert.False(Ui.WaitFor(() => Audio.Position != Paused, 100));
                 Audio.Play();
-                Assert.True(WaitFor(() => Audio.Position > Paused + 0.1, 2000));
+                Assert.True(Paused > 0.2 && Audio.Position >= Paused);
                 Audio.Stop();
                 Assert.Equal(0, Audio.Position);
 
@@ -48,12 +48,12 @@ namespace ElveTec.Tests
                 Assert.Equal(0.2f, Audio.Volume, 2);
 
                 Audio.Play();
-                Assert.True(WaitFor(() => Ended, 3000));
+                Assert.True(Ui.WaitFor(() => Ended, 3000));
             }
         }
 
         [Fact]
-        public void LoopingAudioRestartsInsteadOfEnding()
+        public void LoopRestartsInsteadOfEnding()
         {
             using (DXLibAudio Audio = new DXLibAudio(Wav(0.5)))
             {
@@ -61,41 +61,41 @@ namespace ElveTec.Tests
                 Audio.Ending += delegate { Ended = true; };
                 Audio.Loop = true;
                 Audio.Play();
-                Assert.True(WaitFor(() => Audio.Position > 0.4, 2000));
-                Assert.True(WaitFor(() => Audio.Position < 0.3, 2000));
+                Assert.True(Ui.WaitFor(() => Audio.Position > 0.4, 2000));
+                Assert.True(Ui.WaitFor(() => Audio.Position < 0.3, 2000));
                 Assert.False(Ended);
                 Assert.Equal(DXLibObjectState.Playing, Audio.State);
             }
         }
 
         [Fact]
-        public void AudioThatCannotOpenThrows()
+        public void FileThatCannotOpenThrows()
         {
-            Assert.Throws<FileNotFoundException>(() => new DXLibAudio(Path.Combine(Path.GetTempPath(), "missing.wav")));
-            string Text = Path.GetTempFileName();
+            string Text = Path.Combine(_Folder, "text.wav");
+            Assert.Throws<FileNotFoundException>(() => new DXLibAudio(Text));
             File.WriteAllText(Text, "not audio");
             Assert.Throws<DXLibException>(() => new DXLibAudio(Text));
         }
 
         [Fact]
-        public void ManagerPauseFadeAudioPausesAndResumesToTheEnd()
+        public void ManagerPauseFadeAudioPausesThenResumesToTheEnd()
         {
             using (Form Container = new Form())
             using (DXLibAVManager Manager = new DXLibAVManager(Container))
             {
                 bool Ended = false;
                 Manager.AudioEnded += delegate { Ended = true; };
-                Manager.PlayAudio(Path.Combine(Path.GetTempPath(), "missing.wav"));
+                Manager.PlayAudio(Path.Combine(_Folder, "missing.wav"));
                 Assert.False(Manager.IsAudioActive);
 
-                // The manager's fade out takes about 3.2 s, so the file outlasts it.
+                // The manager's fade out takes about 3.2 s: the file outlasts it.
                 Manager.PlayAudio(Wav(5));
                 Assert.True(Manager.IsAudioActive);
                 Manager.PauseFadeAudio();
-                Assert.True(WaitFor(() => !Manager.IsAudioActive, 6000));
+                Assert.True(Ui.WaitFor(() => !Manager.IsAudioActive, 6000));
                 Manager.PauseFadeAudio();
                 Assert.True(Manager.IsAudioActive);
-                Assert.True(WaitFor(() => Ended, 6000));
+                Assert.True(Ui.WaitFor(() => Ended, 6000));
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,12 +8,30 @@ using Xunit;
 
 namespace ElveTec.Tests
 {
-    public class DXLibWaveformTests
+    public class DXLibWaveformTests : IDisposable
     {
+        private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dxlibwaveform-" + Guid.NewGuid().ToString("N"));
+
+        public DXLibWaveformTests()
+        {
+            Directory.CreateDirectory(_Folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_Folder, true);
+        }
+
         private static AudioWaveformLoader Load(string FileName)
         {
             AudioWaveformLoader Loader = new AudioWaveformLoader(FileName);
-            Loader.ShowDialog();
+            bool TimedOut = false;
+            using (Timer Guard = new Timer { Interval = 10000, Enabled = true })
+            {
+                Guard.Tick += delegate { TimedOut = true; Loader.Close(); };
+                Loader.ShowDialog();
+            }
+            Assert.False(TimedOut, "The loader did not close by itself.");
             return Loader;
         }
 
@@ -21,9 +40,8 @@ namespace ElveTec.Tests
         [InlineData(1)]
         public void LoaderBuildsPeaksPerHundredthThatRoundTripThroughPeakFile(short Channels)
         {
-            // 2 s at 8000 Hz: hundredth s of 80 frames holds left values s*10 .. s*10+79 and right = -left.
+            // 2 s at 8000 Hz: hundredth s of 80 frames holds left values s*10 .. s*10+79, and right = -left.
             short[] Samples = new short[16000 * Channels];
-            List<DXLibAudioWaveformSample> Expected = new List<DXLibAudioWaveformSample>();
             for (int Frame = 0; Frame < 16000; Frame++)
             {
                 short Value = (short)(Frame / 80 * 10 + Frame % 80);
@@ -31,20 +49,21 @@ namespace ElveTec.Tests
                 if (Channels == 2)
                     Samples[Frame * 2 + 1] = (short)-Value;
             }
+            List<DXLibAudioWaveformSample> Expected = new List<DXLibAudioWaveformSample>();
             for (short Slice = 0; Slice < 200; Slice++)
             {
                 short Min = (short)(Slice * 10), Max = (short)(Slice * 10 + 79);
                 Expected.Add(Channels == 2 ? new DXLibAudioWaveformSample(Min, Max, (short)-Max, (short)-Min) : new DXLibAudioWaveformSample(Min, Max, Min, Max));
             }
 
-            using (AudioWaveformLoader Loader = Load(MediaFiles.Wav(Path.GetTempFileName(), Channels, 8000, Samples)))
+            using (AudioWaveformLoader Loader = Load(MediaFiles.Wav(Path.Combine(_Folder, "a.wav"), Channels, 8000, Samples)))
             {
                 Assert.Equal(DialogResult.OK, Loader.DialogResult);
                 ProgressBar Progress = Loader.Controls.OfType<ProgressBar>().Single();
-                Assert.Equal(Progress.Maximum, Progress.Value);
+                Assert.True(Ui.WaitFor(() => Progress.Value == Progress.Maximum, 2000));
                 Assert.Equal(Expected, Loader.Peaks);
 
-                string PeakFile = Path.GetTempFileName();
+                string PeakFile = Path.Combine(_Folder, "a.peaks");
                 new DXLibAudioWaveformFileWriter(PeakFile).Write(Loader.Peaks);
                 Assert.Equal(Expected, new DXLibAudioWaveformFileReader(PeakFile).Read());
             }
@@ -53,7 +72,7 @@ namespace ElveTec.Tests
         [Fact]
         public void LoaderCancelsForAFileThatIsNotAudio()
         {
-            string Text = Path.GetTempFileName();
+            string Text = Path.Combine(_Folder, "text.wav");
             File.WriteAllText(Text, "not audio");
             using (AudioWaveformLoader Loader = Load(Text))
             {
