@@ -6,20 +6,8 @@ using Xunit;
 
 namespace ElveTec.Tests
 {
-    public class DXLibAudioTests : IDisposable
+    public class DXLibAudioTests : TempFolderTest
     {
-        private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dxlibaudio-" + Guid.NewGuid().ToString("N"));
-
-        public DXLibAudioTests()
-        {
-            Directory.CreateDirectory(_Folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_Folder, true);
-        }
-
         private string Wav(double Seconds)
         {
             return MediaFiles.Wav(Path.Combine(_Folder, Seconds + ".wav"), 1, 8000, new short[(int)(8000 * Seconds)]);

@@ -7,20 +7,14 @@ using Xunit;
 
 namespace ElveTec.Tests
 {
-    public class DXLibVideoTests : IDisposable
+    public class DXLibVideoTests : TempFolderTest
     {
-        private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dxlibvideo-" + Guid.NewGuid().ToString("N"));
         private readonly Form _Form = new Form();
 
-        public DXLibVideoTests()
-        {
-            Directory.CreateDirectory(_Folder);
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             _Form.Dispose();
-            Directory.Delete(_Folder, true);
+            base.Dispose();
         }
 
         private string Avi(bool WithAudio)

@@ -8,20 +8,8 @@ using Xunit;
 
 namespace ElveTec.Tests
 {
-    public class DXLibWaveformTests : IDisposable
+    public class DXLibWaveformTests : TempFolderTest
     {
-        private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dxlibwaveform-" + Guid.NewGuid().ToString("N"));
-
-        public DXLibWaveformTests()
-        {
-            Directory.CreateDirectory(_Folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_Folder, true);
-        }
-
         private static AudioWaveformLoader Load(string FileName)
         {
             AudioWaveformLoader Loader = new AudioWaveformLoader(FileName);

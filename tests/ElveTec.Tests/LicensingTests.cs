@@ -10,25 +10,23 @@ using Xunit;
 namespace ElveTec.Tests
 {
     // Mono reads XDG_CONFIG_HOME for ApplicationData at each call: each test gets a throwaway one.
-    public class LicensingTests : IDisposable
+    public class LicensingTests : TempFolderTest
     {
         const string T = "Trial", B8 = "BBBB-BBBB", KeyPattern = "^[BC4FGHQK9VRXY23M]{4}-[BC4FGHQK9VRXY23M]{4}$";
-        private string _Temp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private string _OldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private string _OldLicenseFile = GenericLicense.LicenseFile;
 
         public LicensingTests()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _Temp);
-            Directory.CreateDirectory(_Temp);
-            GenericLicense.LicenseFile = Path.Combine(_Temp, "License.txt");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _Folder);
+            GenericLicense.LicenseFile = Path.Combine(_Folder, "License.txt");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _OldConfig);
             GenericLicense.LicenseFile = _OldLicenseFile;
-            Directory.Delete(_Temp, true);
+            base.Dispose();
         }
 
         [Fact]
@@ -119,9 +117,9 @@ namespace ElveTec.Tests
         public void DateRegistrationDialogStoresKeyOnOkOnly()
         {
             Assert.True(Drive(DateLicense.CheckDateRegistration, "ABCD-EFGH", "cmdCancel"));
-            Assert.Empty(Directory.GetFileSystemEntries(_Temp));
+            Assert.Empty(Directory.GetFileSystemEntries(_Folder));
             Assert.True(Drive(DateLicense.CheckDateRegistration, "ABCD-EFGH", "cmdOK"));
-            string Folder = Directory.GetDirectories(_Temp).Single();
+            string Folder = Directory.GetDirectories(_Folder).Single();
             Assert.Equal("ABCD-EFGH", File.ReadAllText(Path.Combine(Folder, "License.txt")).Trim());
             Assert.InRange(DateLicense.ReadRunDate(Path.GetFileName(Folder)), DateTime.Now.AddMinutes(-2), DateTime.Now);
             Drive(() => { DateLicense.ShowDateRegistrationDialog(); return true; }, "VVVV-VVVV", "cmdOK");
