@@ -44,17 +44,30 @@ namespace ElveTec.Tests
                 Expected.Add(Channels == 2 ? new DXLibAudioWaveformSample(Min, Max, (short)-Max, (short)-Min) : new DXLibAudioWaveformSample(Min, Max, Min, Max));
             }
 
-            using (AudioWaveformLoader Loader = Load(MediaFiles.Wav(Path.Combine(_Folder, "a.wav"), Channels, 8000, Samples)))
+            string Wav = MediaFiles.Wav(Path.Combine(_Folder, "a.wav"), Channels, 8000, Samples);
+            using (AudioWaveformLoader Loader = Load(Wav))
             {
                 Assert.Equal(DialogResult.OK, Loader.DialogResult);
-                ProgressBar Progress = Loader.Controls.OfType<ProgressBar>().Single();
-                Assert.True(Ui.WaitFor(() => Progress.Value == Progress.Maximum, 2000));
                 Assert.Equal(Expected, Loader.Peaks);
 
                 string PeakFile = Path.Combine(_Folder, "a.peaks");
                 new DXLibAudioWaveformFileWriter(PeakFile).Write(Loader.Peaks);
                 Assert.Equal(Expected, new DXLibAudioWaveformFileReader(PeakFile).Read());
             }
+        }
+
+        [Fact]
+        public void ProgressRisesToTheWhole()
+        {
+            List<double> Fractions = new List<double>();
+            using (DXLibAudioWaveform Waveform = new DXLibAudioWaveform(MediaFiles.Wav(Path.Combine(_Folder, "p.wav"), 1, 8000, new short[16000])))
+            {
+                Waveform.Progress += Fractions.Add;
+                Waveform.BuildWaveForm();
+            }
+            Assert.True(Fractions.Count > 1);
+            Assert.Equal(Fractions.OrderBy(F => F), Fractions);
+            Assert.Equal(1, Fractions.Last());
         }
 
         [Fact]
