@@ -45,7 +45,7 @@ namespace ElveTec.DXLib
 
     public void Write(List<DXLibAudioWaveformSample> Samples)
     {
-      using (FileStream Stream = File.OpenWrite(_FileName))
+      using (FileStream Stream = File.Create(_FileName))
       {
         using (BinaryWriter Writer = new BinaryWriter(Stream))
         {

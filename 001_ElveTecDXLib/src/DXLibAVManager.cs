@@ -96,7 +96,8 @@ namespace ElveTec.DXLib
         /// <param name="Disposing"></param>
         public void Dispose(bool Disposing)
         {
-            StopAll();
+            if (Disposing)
+                StopAll();
         }
         #endregion
 

@@ -120,10 +120,11 @@ namespace ElveTec.DXLib
                     _MediaEventThread.Join();
                     _MediaEventThread = null;
                 }
-                if (_FadeAudioThread != null)
+                Thread FadeThread = _FadeAudioThread;
+                if (FadeThread != null)
                 {
                     _FadeAudioTerminate = true;
-                    _FadeAudioThread.Join();
+                    FadeThread.Join();
                     _FadeAudioTerminate = false;
                     _FadeAudioThread = null;
                 }
@@ -150,7 +151,7 @@ namespace ElveTec.DXLib
             IntPtr eventHandle;
             DsError.ThrowExceptionForHR(_MediaEventEx.GetEventHandle(out eventHandle));
             _MediaEvent = new ManualResetEvent(false);
-            _MediaEvent.SafeWaitHandle = new SafeWaitHandle(eventHandle, true);
+            _MediaEvent.SafeWaitHandle = new SafeWaitHandle(eventHandle, false);
 
             _MediaEventThread = new Thread(EventWait);
             _MediaEventThread.Name = "Media Event Thread";
@@ -231,10 +232,11 @@ namespace ElveTec.DXLib
 
         public void TerminateAudioFade()
         {
-            if (_FadeAudioThread != null)
+            Thread FadeThread = _FadeAudioThread;
+            if (FadeThread != null)
             {
                 _FadeAudioTerminate = true;
-                _FadeAudioThread.Join();
+                FadeThread.Join();
                 _FadeAudioTerminate = false;
             }
         }

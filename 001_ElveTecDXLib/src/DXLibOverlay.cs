@@ -33,7 +33,10 @@ namespace ElveTec.DXLib
 
             // Ensure the format is of video type
             if (MediaType.formatType != FormatType.VideoInfo || MediaType.formatPtr == IntPtr.Zero)
+            {
+                DsUtils.FreeAMMediaType(MediaType);
                 throw new NotSupportedException("Unknown Grabber Media Format");
+            }
 
             // Get the video info header and apply the settings
             VideoInfoHeader Header = (VideoInfoHeader)Marshal.PtrToStructure(MediaType.formatPtr, typeof(VideoInfoHeader));
@@ -47,6 +50,14 @@ namespace ElveTec.DXLib
 
         public void SetImage(Image Img)
         {
+            // Release the previous image; BufferCB draws it under the same lock
+            lock (this)
+            {
+                if (_Overlay != null)
+                    _Overlay.Dispose();
+                _Overlay = null;
+            }
+
             // No image
             if (Img == null)
             {
@@ -65,6 +76,7 @@ namespace ElveTec.DXLib
         public int BufferCB(double SampleTime, IntPtr pBuffer, int BufferLen)
         {
             // No image to draw is okay
+            lock (this)
             if (_Overlay != null)
             {
                 using (Bitmap Frame = new Bitmap(_Width, _Height, _Stride, PixelFormat.Format32bppArgb, pBuffer))

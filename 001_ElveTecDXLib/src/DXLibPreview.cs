@@ -368,15 +368,17 @@ namespace ElveTec.DXLib
                 _Device = null;
                 _VideoSize = Size.Empty;
 
-                if (_FadeVideoThread != null)
+                Thread FadeThread = _FadeVideoThread;
+                if (FadeThread != null)
                 {
                     _FadeVideoTerminate = true;
-                    _FadeVideoThread.Join();
+                    FadeThread.Join();
                     _FadeVideoTerminate = false;
                     _FadeVideoThread = null;
                 }
 
-                _MediaControl.Stop();
+                if (_MediaControl != null)
+                    _MediaControl.Stop();
                 _MediaControl = null;
                 _VMR9MixerControl = null;
                 _VMR9WindowlessControl = null;
@@ -439,7 +441,7 @@ namespace ElveTec.DXLib
                 return;
             }
 
-            if (_Padding.All != -1)
+            if (_Padding != new Padding(-1))
             {
                 DsRect SourceRect = new DsRect(new Rectangle(
                     _Padding.Left, _Padding.Top,
@@ -490,10 +492,11 @@ namespace ElveTec.DXLib
         /// </summary>
         public void TerminateVideoFade()
         {
-            if (_FadeVideoThread != null)
+            Thread FadeThread = _FadeVideoThread;
+            if (FadeThread != null)
             {
                 _FadeVideoTerminate = true;
-                _FadeVideoThread.Join();
+                FadeThread.Join();
                 _FadeVideoTerminate = false;
             }
         }

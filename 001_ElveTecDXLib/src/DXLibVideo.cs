@@ -60,9 +60,9 @@ namespace ElveTec.DXLib
         }
         private void SetVolume(float Value)
         {
+            _Volume = Math.Max(Math.Min(Value, 1), 0);
             if (_HasAudio)
             {
-                _Volume = Math.Max(Math.Min(Value, 1), 0);
                 int volume = Math.Max(-10000, (int)((25 * Math.Log10(_Volume)) * 100));
                 DsError.ThrowExceptionForHR(_BasicAudio.put_Volume(volume));
             }
@@ -186,6 +186,7 @@ namespace ElveTec.DXLib
                 string Exception = "DXLibVideo encountered an error with:" + Environment.NewLine;
                 Exception += FileName + Environment.NewLine;
                 Exception += Environment.NewLine + ex.Message;
+                Dispose();
                 throw new DXLibException(Exception, ex);
             }
         }
@@ -210,17 +211,19 @@ namespace ElveTec.DXLib
                     _MediaEventThread.Join();
                     _MediaEventThread = null;
                 }
-                if (_FadeVideoThread != null)
+                Thread FadeThread = _FadeVideoThread;
+                if (FadeThread != null)
                 {
                     _FadeVideoTerminate = true;
-                    _FadeVideoThread.Join();
+                    FadeThread.Join();
                     _FadeVideoTerminate = false;
                     _FadeVideoThread = null;
                 }
-                if (_FadeAudioThread != null)
+                FadeThread = _FadeAudioThread;
+                if (FadeThread != null)
                 {
                     _FadeAudioTerminate = true;
-                    _FadeAudioThread.Join();
+                    FadeThread.Join();
                     _FadeAudioTerminate = false;
                     _FadeAudioThread = null;
                 }
@@ -325,7 +328,7 @@ namespace ElveTec.DXLib
             IntPtr eventHandle;
             DsError.ThrowExceptionForHR(_MediaEventEx.GetEventHandle(out eventHandle));
             _MediaEvent = new ManualResetEvent(false);
-            _MediaEvent.SafeWaitHandle = new SafeWaitHandle(eventHandle, true);
+            _MediaEvent.SafeWaitHandle = new SafeWaitHandle(eventHandle, false);
 
             _MediaEventThread = new Thread(EventWait);
             _MediaEventThread.Name = "Media Event Thread";
@@ -346,7 +349,7 @@ namespace ElveTec.DXLib
         }
         private void ContainerResize(object sender, EventArgs e)
         {
-            if (_Padding.All != -1)
+            if (_Padding != new Padding(-1))
             {
                 DsRect dstRect = new DsRect(new Rectangle(_Padding.Left, _Padding.Top, _VideoSize.Width - _Padding.Horizontal, _VideoSize.Height - _Padding.Vertical));
                 DsRect srcRect = DsRect.FromRectangle(_Container.ClientRectangle);
@@ -490,10 +493,11 @@ namespace ElveTec.DXLib
 
         public void TerminateAudioFade()
         {
-            if (_FadeAudioThread != null)
+            Thread FadeThread = _FadeAudioThread;
+            if (FadeThread != null)
             {
                 _FadeAudioTerminate = true;
-                _FadeAudioThread.Join();
+                FadeThread.Join();
                 _FadeAudioTerminate = false;
             }
         }
@@ -578,10 +582,11 @@ namespace ElveTec.DXLib
 
         public void TerminateVideoFade()
         {
-            if (_FadeVideoThread != null)
+            Thread FadeThread = _FadeVideoThread;
+            if (FadeThread != null)
             {
                 _FadeVideoTerminate = true;
-                _FadeVideoThread.Join();
+                FadeThread.Join();
                 _FadeVideoTerminate = false;
             }
         }

@@ -323,7 +323,7 @@ namespace Upgrader
 					if (Data._BackgroundUseImage)
 					{
 						try { Data._BackgroundImage = Image.FromFile(Data._BackgroundImageFile); }
-						catch { Data._BackgroundImage = null; throw; }
+						catch { Data._BackgroundImage = null; }
 					}
 
 					return Data;

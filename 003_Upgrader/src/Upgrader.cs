@@ -133,6 +133,9 @@ namespace Upgrader
             }
             catch
             {
+                // Put the original config file back when the new one couldn't be made.
+                string BackupFileName = UTConfigurationOLD.ConfigFileName().Replace(_OriginalFolder, _BackupFolder);
+                if (!File.Exists(UTConfigurationOLD.ConfigFileName()) && File.Exists(BackupFileName)) { File.Copy(BackupFileName, UTConfigurationOLD.ConfigFileName()); }
             }
         }
 

@@ -33,7 +33,8 @@ namespace Upgrader
             }
             catch
             {
-                
+                // Put the original file back when the new one couldn't be made.
+                if (!File.Exists(FileName) && File.Exists(BackupFile)) { File.Copy(BackupFile, FileName); }
             }            
         }
     }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Threading;
-using Microsoft.Win32.SafeHandles;
 
 namespace DirectShowLib
 {
@@ -182,14 +181,9 @@ namespace DirectShowLib
         {
             lock (_Lock)
             {
+                // The graph owns the handle: the caller waits on it and doesn't close it.
                 if (_Event == null)
-                {
-                    // The caller takes the handle as its own and closes it: this wrapper doesn't own it.
                     _Event = new ManualResetEvent(false);
-                    IntPtr Handle = _Event.SafeWaitHandle.DangerousGetHandle();
-                    _Event.SafeWaitHandle.SetHandleAsInvalid();
-                    _Event.SafeWaitHandle = new SafeWaitHandle(Handle, false);
-                }
                 hEvent = _Event.SafeWaitHandle.DangerousGetHandle();
             }
             return 0;

@@ -44,6 +44,12 @@ namespace ElveTec.Tests
                 Assert.True(Ui.WaitFor(() => Endings > 0, 2000));
                 Video.Stop();
                 Assert.Equal(0, Video.Position);
+
+                // The sync fade ends with or without an audio track.
+                System.Threading.Thread Fade = new System.Threading.Thread(() => Video.AudioFadeSync(0.2f, new[] { new DXLibFadeData(0, 1, 1) }));
+                Fade.Start();
+                Assert.True(Fade.Join(3000));
+                Assert.Equal(0.2f, Video.Volume, 2);
             }
         }
 

@@ -16,7 +16,7 @@ namespace ElveTec.Tests
         private static readonly string _Data = Path.GetFileName(Path.GetDirectoryName(UTConfigurationOLD.ConfigFileName()));
         private static readonly string[] _MediaFiles = { Path.Combine("Library", "a.xml"), Path.Combine("Library", "Sub", "b.xml") };
 
-        private static string MakeOldData(bool WithConfig)
+        private static string MakeOldData(bool WithConfig, string Background = "<BackgroundUseImage>False</BackgroundUseImage>")
         {
             string Home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             string Folder = Path.Combine(Home, _Data);
@@ -30,7 +30,7 @@ namespace ElveTec.Tests
             if (WithConfig)
             {
                 string Button = "<UT_RemoteButton><Playing>3</Playing><NonPlaying>4</NonPlaying></UT_RemoteButton>";
-                File.WriteAllText(Path.Combine(Folder, "Config.cfg"), "<" + _Data + "><BackgroundColor>Navy</BackgroundColor><BackgroundUseImage>False</BackgroundUseImage>" +
+                File.WriteAllText(Path.Combine(Folder, "Config.cfg"), "<" + _Data + "><BackgroundColor>Navy</BackgroundColor>" + Background +
                     "<PlaybackNonPlayingColor>128, 0, 64</PlaybackNonPlayingColor><FadeTime>3.5</FadeTime><MasterVolume>42</MasterVolume>" +
                     "<CustomSoftware1Key>37</CustomSoftware1Key><RemoteButtons>" + string.Concat(Enumerable.Repeat(Button, 6)) + "</RemoteButtons></" + _Data + ">");
             }
@@ -86,6 +86,16 @@ namespace ElveTec.Tests
                     "Marks/*[1]/TimeStamp=12.5", "Marks/*[1]/Action=ShowImage", "Marks/*[1]/SubAction=2", "Marks/*[1]/Image=p.png");
             }
             Assert.False(File.Exists(Path.Combine(Home, ".config", _Data, "License.txt")));
+            Directory.Delete(Home, true);
+        }
+
+        [Fact]
+        public void InstallConvertsConfigWhoseBackgroundImageIsGone()
+        {
+            string Home = MakeOldData(true, "<BackgroundUseImage>True</BackgroundUseImage><BackgroundImageFile>/gone/bg.png</BackgroundImageFile>");
+            RunInstallUtil(Home);
+
+            AssertValues(Path.Combine(Home, _Data, "Config.xml"), "BackgroundType=Image", "BackgroundImage=/gone/bg.png", "MasterVolume=42");
             Directory.Delete(Home, true);
         }
 
