@@ -1,374 +1,246 @@
+using ElveTec.Licensing.KeyStore;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.IO;
 using System.Security.Cryptography;
+using System.Windows.Forms;
 
 namespace ElveTec.Licensing
 {
-    [Obsolete("Use DateLicensing Instead")]
-    public static class DateLicense
+    public sealed class DateLicensing
     {
-        static char[] TimeKeyLookup = new char[] { '9', 'V', 'R', 'H', 'Y', '2', '8', 'M', 'B', 'A', '4', 'F', 'G', 'X', 'Q', 'K' };
+        private KeyStoreBase _License;
+        private KeyStoreBase _RunTime;
+        private string _LicensedTo;
 
-        public static string EncodeDateKey(DateTime Date, string AssociateKey)
+        public DateTime LicenseDate
         {
-            //Calculate number of days since Jan 1st, 2000
-            TimeSpan days = Date.Date - new DateTime(2000, 1, 1);
-
-            //Calculate the Multiplier
-            SHA256 sha = new SHA256Managed();
-            byte[] hash = sha.ComputeHash(System.Text.Encoding.ASCII.GetBytes(AssociateKey));
-            int rawmult = ((hash[15] * hash[21]) + 17);
-            //make sure mult is 1600 or less
-            while (rawmult > 1600) rawmult = (rawmult * 3) / 4;
-
-            //Multiply the days by the multiplyer
-            int seed = (int)(days.TotalDays * rawmult);
-
-            //generate an 2-byte checksum
-            CRC16 crc = new CRC16();
-            byte[] crcarr = crc.ComputeChecksumBytes(System.Text.Encoding.ASCII.GetBytes(seed.ToString()));
-
-            //add the bytes to get our single byte checksum
-            byte b = (byte)(crcarr[0] + crcarr[1]);
-
-            //just for good mesure...add 127 to any checksum under 100
-            if (b < 100) b += 127;
-
-            //prepend our checksum byte to our number
-            string bs = string.Format("{0}{1}", b, seed);
-            UInt32 bsi = UInt32.Parse(bs);
-            byte[] bsia = BitConverter.GetBytes(bsi);
-            List<char> bsc = new List<char>();
-
-            foreach (byte z in bsia)
-            {
-                char c1 = TimeKeyLookup[z / 16];
-                char c2 = TimeKeyLookup[z % 16];
-
-                bsc.Add(c1);
-                bsc.Add(c2);
-            }
-            return string.Format("{0}-{1}", new string(bsc.ToArray(), 0, 4), new string(bsc.ToArray(), 4, 4));
+            get { return DecodeLicense(_License.Key); }
+            set { _License.Key = EncodeLicense(value); }
         }
 
-        /// <summary>
-        /// Decodes the Date Key.
-        /// </summary>
-        /// <param name="DateKey"></param>
-        /// <param name="AssociateKey"></param>
-        /// <returns>DateTime if Decode Succeeded. DateTime.MinValue upon failure</returns>
-        public static DateTime DecodeDateKey(string DateKey, string AssociateKey)
+        public DateTime RunTime
         {
-            if (string.IsNullOrEmpty(DateKey) || string.IsNullOrEmpty(AssociateKey)) return DateTime.MinValue;
-            try
-            {
-                if (DateKey.Length != 9) throw new ArgumentException("DateKey must have a length of 9.");
-                if (!DateKey.Contains("-")) throw new ArgumentException("DateKey must contain '-'");
-                DateKey = DateKey.Replace("-", string.Empty);
-                if (DateKey.Length != 8) throw new ArgumentException("DateKey must contain only one '-'");
-                DateKey = DateKey.ToUpper();
-            //Change the string into a list of bytes
-                List<char> timekey = new List<char>(TimeKeyLookup);
-            char[] timekeyc = DateKey.ToCharArray();
-            byte[] bh = new byte[4];
-
-            for (int i = 0; i < 8; i += 2)
-            {
-                int v1 = 0;
-                int v2 = 0;
-
-                if (!timekey.Contains(timekeyc[i]) || !timekey.Contains(timekeyc[i + 1])) throw new ArgumentException("DateKey contains invalid charachters.");
-
-                v1 = timekey.IndexOf((char)timekeyc[i]);
-                v2 = timekey.IndexOf((char)timekeyc[i + 1]);
-
-                bh[i / 2] = (byte)((v1 * 16) + v2);
-            }
-
-            //The string now should be an int
-            UInt32 sum = BitConverter.ToUInt32(bh, 0);
-            string str = sum.ToString();
-
-            //the checksum is the first 3 digits
-            byte checks = byte.Parse(str.Substring(0, 3));
-
-            //the number is the remaining digits
-            int seed = int.Parse(str.Substring(3));
-
-            CRC16 crc = new CRC16();
-            byte[] cs = crc.ComputeChecksumBytes(System.Text.Encoding.ASCII.GetBytes(seed.ToString()));
-
-            //If our 2-bytes add up to less than 100...127 was added
-            byte c = (byte)(cs[0] + cs[1]);
-            if (c < 100) c += 127;
-
-            if (c != checks) throw new ArgumentException("DateKey is invalid.");
-
-            //Validated our checksum..now move on.
-            SHA256 sha = new SHA256Managed();
-            byte[] hash = sha.ComputeHash(System.Text.Encoding.ASCII.GetBytes(AssociateKey));
-            int rawmult = ((hash[15] * hash[21]) + 17);
-            //make sure mult is 1600 or less
-            while (rawmult > 1600) rawmult = (rawmult * 3) / 4;
-
-            //Get Days
-            int days = seed / rawmult;
-
-            //Add to base line
-            return new DateTime(2000, 1, 1).AddDays(days);
-            }
-            catch { return DateTime.MinValue; }
+            get { return DecodeRun(_RunTime.Key); }
+            set { _RunTime.Key = EncodeRun(value); }
         }
 
-        #region Read/Write License File
-        public static DateTime ReadLicenseDate(string ApplicationName)
+        public bool ValidRunTime
         {
-            string App_Path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationName);
-            string License_File = Path.Combine(App_Path, "License.txt");
-            try
+            get
             {
-                using (StreamReader read = File.OpenText(License_File))
+                return ((RunTime != DateTime.MinValue) && (RunTime <= DateTime.Now));
+            }
+        }
+
+        public bool ValidLicenseDate
+        {
+            get
+            {
+                if (LicenseDate != DateTime.MinValue)
                 {
-                    string license = read.ReadLine();
-                    return DecodeDateKey(license, ApplicationName);
+                    if (LicenseDate.Date >= DateTime.Now.Date)
+                    {
+                        return LicenseDate.Date < DateTime.Now.AddYears(1).Date;
+                    }
                 }
+                return false;
             }
-            catch { return DateTime.MaxValue; }
         }
-        public static void WriteLicenseDate(string ApplicationName, string Key)
-        {
-            string App_Path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationName);
-            string License_File = Path.Combine(App_Path, "License.txt");
-            if (!Directory.Exists(App_Path)) Directory.CreateDirectory(App_Path);
 
-            using (StreamWriter write = File.CreateText(License_File))
+        public DateLicensing(KeyStoreBase License, string LicensedTo)
+        {
+            _License = License;
+            _RunTime = new KeyStoreDummy(_License.ProductName);
+            _LicensedTo = LicensedTo;
+        }
+        public DateLicensing(KeyStoreBase License, KeyStoreBase RunTime, string LicensedTo)
+        {
+            _License = License;
+            _RunTime = RunTime;
+            _LicensedTo = LicensedTo;
+        }
+
+        #region "DateLicense"
+        public string EncodeLicense(DateTime Date)
+        {
+            var DaysSinceEpoch = Date.Date - new DateTime(2000, 1, 1);
+
+            var Provider = new SHA256Managed();
+            byte[] Data = Encoding.ASCII.GetBytes(_License.ProductName + _LicensedTo);
+            byte[] Hash = Provider.ComputeHash(Data);
+            int Coef = (Hash[15] * Hash[21]) + 17;
+            while (Coef > 1600)
             {
-                write.WriteLine(Key);
+                Coef = Coef * 3 / 4;
+            }
+            var IntheHand = (int)(DaysSinceEpoch.TotalDays * Coef);
+            var CheckSum = new CRC16();
+            byte[] CheckSumBytes = CheckSum.ComputeChecksumBytes(Encoding.ASCII.GetBytes(IntheHand.ToString()));
+            byte CSBytes = (byte)(CheckSumBytes[0] + CheckSumBytes[1]);
+            if (CSBytes < 100)
+            {
+                CSBytes += (byte)127;
+            }
+            string Key = string.Format("{0}{1}", CSBytes, IntheHand);
+            var Nootch = uint.Parse(Key);
+            byte[] KeyBytes = BitConverter.GetBytes(Nootch);
+            var OutKeyList = new List<char>();
+            foreach (byte Item in KeyBytes)
+            {
+                char ByteA = KeyLookup[(int)(Item / 16)];
+                char ByteB = KeyLookup[(int)(Item % 16)];
+                OutKeyList.Add(ByteA);
+                OutKeyList.Add(ByteB);
+            }
+            return string.Format("{0}-{1}", new string(OutKeyList.ToArray(), 0, 4), new string(OutKeyList.ToArray(), 4, 4));
+        }
+        public DateTime DecodeLicense(string DateKey)
+        {
+            if (string.IsNullOrEmpty(DateKey)) return DateTime.MinValue;
+            try
+            {
+                if (DateKey.Length != 9) throw new System.ArgumentException("DateKey must have a length of 9.");
+                if (!DateKey.Contains("-")) throw new System.ArgumentException("DateKey must contain '-'");
+                DateKey = DateKey.Replace("-", string.Empty);
+                if (DateKey.Length != 8) throw new System.ArgumentException("DateKey must contain only one '-'");
+                DateKey = DateKey.ToUpper();
+
+                var LookupList = new List<char>(KeyLookup);
+                char[] DKArr = DateKey.ToCharArray();
+                byte[] DKBytes = new byte[4];
+                for (int i = 0; i < 8; i += 2)
+                {
+                    var tmp1 = 0;
+                    var tmp2 = 0;
+                    if (!LookupList.Contains(DKArr[i]) || !LookupList.Contains(DKArr[i + 1]))
+                    {
+                        throw new System.ArgumentException("DateKey contains invalid charachters.");
+                    }
+                    tmp1 = LookupList.IndexOf(DKArr[i]);
+                    tmp2 = LookupList.IndexOf(DKArr[i + 1]);
+                    DKBytes[i / 2] = (byte)((tmp1 * 16) + (tmp2));
+                }
+
+                uint Nootch = BitConverter.ToUInt32(DKBytes, 0);
+                string Key = Nootch.ToString();
+
+                byte KBytes = byte.Parse(Key.Substring(0, 3));
+                int Nibble = int.Parse(Key.Substring(3));
+                var CheckSum = new CRC16();
+                byte[] CheckSumBytes = CheckSum.ComputeChecksumBytes(Encoding.ASCII.GetBytes(Nibble.ToString()));
+                byte CSBytes = (byte)(CheckSumBytes[0] + CheckSumBytes[1]);
+                if (CSBytes < 100)
+                {
+                    CSBytes += (byte)127;
+                }
+                if (CSBytes != KBytes) throw new System.ArgumentException("DateKey is invalid.");
+
+                var Provider = new SHA256Managed();
+                byte[] Data = Encoding.ASCII.GetBytes(this._License.ProductName + this._LicensedTo);
+                byte[] Hash = Provider.ComputeHash(Data);
+                int Coef = (Hash[15] * Hash[21]) + 17;
+                while (Coef > 1600)
+                {
+                    Coef = Coef * 3 / 4;
+                }
+                var IntheHand = Nibble / Coef;
+
+                return new DateTime(2000, 1, 1).AddDays((double)IntheHand);
+            }
+            catch
+            {
+                return DateTime.MinValue;
             }
         }
         #endregion
 
-        public static string EncodeDateTime(DateTime Date, string AssociateKey)
+        #region "RunTime"
+        public string EncodeRun(DateTime Date)
         {
-            //Calculate number of minutes since Jan 1st, 2000
-            TimeSpan minutes = Date - new DateTime(2000, 1, 1);
+            var GMT = TimeZone.CurrentTimeZone.ToUniversalTime(Date);
+            var MinsSinceEpoch = GMT - new DateTime(2000, 1, 1);
 
-            //Calculate the Multiplier
-            SHA256 sha = new SHA256Managed();
-            byte[] hash = sha.ComputeHash(System.Text.Encoding.ASCII.GetBytes(AssociateKey));
-            int rawmult = ((hash[3] * hash[19]) + 23);
-
-            //Multiply the minutes by the multiplyer
-            long seed = (long)minutes.TotalMinutes * rawmult;
-
-            //generate an 2-byte checksum
-            CRC16 crc = new CRC16();
-            byte[] crcarr = crc.ComputeChecksumBytes(System.Text.Encoding.ASCII.GetBytes(seed.ToString()));
-
-            //add the bytes to get our single byte checksum
-            byte b = (byte)(crcarr[0] + crcarr[1]);
-
-            //just for good mesure...add 127 to any checksum under 100
-            if (b < 100) b += 127;
-
-            //prepend our checksum byte to our number
-            string bs = string.Format("{0}{1}", b, seed);
-            UInt64 bsi = UInt64.Parse(bs);
-            byte[] bsia = BitConverter.GetBytes(bsi);
-            List<char> bsc = new List<char>();
-
-            foreach (byte z in bsia)
+            var Provider = new SHA256Managed();
+            byte[] Data = Encoding.ASCII.GetBytes(_RunTime.ProductName + _LicensedTo);
+            byte[] Hash = Provider.ComputeHash(Data);
+            int Coef = (Hash[3] * Hash[19]) + 23;
+            var IntheHand = (long)MinsSinceEpoch.TotalMinutes * Coef;
+            var CheckSum = new CRC16();
+            byte[] CheckSumBytes = CheckSum.ComputeChecksumBytes(Encoding.ASCII.GetBytes(IntheHand.ToString()));
+            byte CSBytes = (byte)(CheckSumBytes[0] + CheckSumBytes[1]);
+            if (CSBytes < 100)
             {
-                char c1 = TimeKeyLookup[z / 16];
-                char c2 = TimeKeyLookup[z % 16];
-
-                bsc.Add(c1);
-                bsc.Add(c2);
+                CSBytes += (byte)127;
             }
-            
-            return string.Format("{0}-{1}-{2}-{3}",
-                new string(bsc.ToArray(), 0, 4),
-                new string(bsc.ToArray(), 4, 4),
-                new string(bsc.ToArray(), 8, 4),
-                new string(bsc.ToArray(), 12, 4)
-                );
+            string Key = string.Format("{0}{1}", CSBytes, IntheHand);
+            var Nootch = ulong.Parse(Key);
+            byte[] KeyBytes = BitConverter.GetBytes(Nootch);
+            var OutKeyList = new List<char>();
+            foreach (byte Item in KeyBytes)
+            {
+                char ByteA = KeyLookup[(int)(Item / 16)];
+                char ByteB = KeyLookup[(int)(Item % 16)];
+                OutKeyList.Add(ByteA);
+                OutKeyList.Add(ByteB);
+            }
+            return string.Format("{0}-{1}-{2}-{3}", new string(OutKeyList.ToArray(), 0, 4), new string(OutKeyList.ToArray(), 4, 4), new string(OutKeyList.ToArray(), 8, 4), new string(OutKeyList.ToArray(), 12, 4));
         }
-        public static DateTime DecodeDateTime(string DateKey, string AssociateKey)
+        public DateTime DecodeRun(string DateKey)
         {
-            if (string.IsNullOrEmpty(DateKey) || string.IsNullOrEmpty(AssociateKey)) return DateTime.MinValue;
+            if (string.IsNullOrEmpty(DateKey)) return DateTime.MinValue;
             try
             {
                 DateKey = DateKey.Replace("-", string.Empty);
-                if (DateKey.Length != 16) throw new ArgumentException("Invalid Format");
+                if (DateKey.Length != 16) throw new System.ArgumentException("Invalid Format");
                 DateKey = DateKey.ToUpper();
-                //Change the string into a list of bytes
-                List<char> timekey = new List<char>(TimeKeyLookup);
-                char[] timekeyc = DateKey.ToCharArray();
-                byte[] bh = new byte[8];
 
+                var LookupList = new List<char>(KeyLookup);
+                char[] DKArr = DateKey.ToCharArray();
+                byte[] DKBytes = new byte[8];
                 for (int i = 0; i < 16; i += 2)
                 {
-                    int v1 = 0;
-                    int v2 = 0;
-
-                    if (!timekey.Contains(timekeyc[i]) || !timekey.Contains(timekeyc[i + 1])) throw new ArgumentException("DateKey contains invalid charachters.");
-
-                    v1 = timekey.IndexOf((char)timekeyc[i]);
-                    v2 = timekey.IndexOf((char)timekeyc[i + 1]);
-
-                    bh[i / 2] = (byte)((v1 * 16) + v2);
-                }
-
-                //The string now should be a long
-                UInt64 sum = BitConverter.ToUInt64(bh, 0);
-                string str = sum.ToString();
-
-                //the checksum is the first 3 digits
-                byte checks = byte.Parse(str.Substring(0, 3));
-
-                //the number is the remaining digits
-                long seed = long.Parse(str.Substring(3));
-
-                CRC16 crc = new CRC16();
-                byte[] cs = crc.ComputeChecksumBytes(System.Text.Encoding.ASCII.GetBytes(seed.ToString()));
-
-                //If our 2-bytes add up to less than 100...127 was added
-                byte c = (byte)(cs[0] + cs[1]);
-                if (c < 100) c += 127;
-
-                if (c != checks) throw new ArgumentException("DateKey is invalid.");
-
-                //Validated our checksum..now move on.
-                SHA256 sha = new SHA256Managed();
-                byte[] hash = sha.ComputeHash(System.Text.Encoding.ASCII.GetBytes(AssociateKey));
-                int rawmult = ((hash[3] * hash[19]) + 23);
-                //Get Minutes
-                long minutes = seed / rawmult;
-
-                //Add to base line
-                return new DateTime(2000, 1, 1).AddMinutes((double)minutes);
-            }
-            catch { return DateTime.MinValue; }
-        }
-
-        public static DateTime ReadRunDate(string ApplicationName)
-        {
-            //read the most recent run date...so that the end user doesn't just change their time to extend
-            //their trial length
-            string App_Path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationName);
-            string System_File = Path.Combine(App_Path, "System.dat");
-            try
-            {
-                using (StreamReader read = File.OpenText(System_File))
-                {
-                    string rd = read.ReadLine();
-                    return DecodeDateTime(rd, ApplicationName);
-                }
-            }
-            catch { return DateTime.MaxValue; }
-        }
-
-        public static void WriteRunDate(string ApplicationName)
-        {
-            //write the most recent run date...so that we can compare that a user hasn't changed their
-            //clock to get more days of software utilization.
-            string App_Path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationName);
-            string System_File = Path.Combine(App_Path, "System.dat");
-            if (!Directory.Exists(App_Path)) Directory.CreateDirectory(App_Path);
-
-            using (StreamWriter write = File.CreateText(System_File))
-            {
-                write.WriteLine(EncodeDateTime(DateTime.Now, ApplicationName));
-            }
-        }
-
-        public static bool IsKeyExpired(string ApplicationName)
-        {
-            //read the last rundate & the license date...compare with todays date
-            // return true if license is expired or invalid...false if valid
-            DateTime LastRunDate = DateLicense.ReadRunDate(ApplicationName);
-            DateTime LicenseDate = DateLicense.ReadLicenseDate(ApplicationName);
-
-            if (LicenseDate > System.DateTime.Now.AddYears(1) ||
-                LastRunDate > System.DateTime.Now ||
-                System.DateTime.Now > LicenseDate)
-            {
-                //Invalid License.
-                return true;
-            }
-            // No validation issues. License OK.
-            return false;
-        }
-
-        public static bool CheckDateRegistration()
-        {
-            //If registration key is expired...Show the Date Licensing dialog
-            if (IsKeyExpired(System.Windows.Forms.Application.ProductName)) System.Windows.Forms.Application.Run(new frmDateLicense());
-            return IsKeyExpired(System.Windows.Forms.Application.ProductName);
-        }
-
-        /// <summary>
-        /// Displays the Date Licensing Dialog to the End User.
-        /// </summary>
-        public static void ShowDateRegistrationDialog()
-        {
-            frmDateLicense frmReg = new frmDateLicense();
-            frmReg.ShowDialog();
-        }
-    }
-
-    internal class CRC16
-    {
-        const ushort polynomial = 0xA001;
-        ushort[] table = new ushort[256];
-
-        public CRC16()
-        {
-            ushort value;
-            ushort temp;
-            for (ushort i = 0; i < table.Length; ++i)
-            {
-                value = 0;
-                temp = i;
-                for (byte j = 0; j < 8; ++j)
-                {
-                    if (((value ^ temp) & 0x0001) != 0)
+                    var tmp1 = 0;
+                    var tmp2 = 0;
+                    if (!LookupList.Contains(DKArr[i]) || !LookupList.Contains(DKArr[i + 1]))
                     {
-                        value = (ushort)((value >> 1) ^ polynomial);
+                        throw new System.ArgumentException("DateKey contains invalid charachters.");
                     }
-                    else
-                    {
-                        value >>= 1;
-                    }
-                    temp >>= 1;
+                    tmp1 = LookupList.IndexOf(DKArr[i]);
+                    tmp2 = LookupList.IndexOf(DKArr[i + 1]);
+                    DKBytes[i / 2] = (byte)((tmp1 * 16) + (tmp2));
                 }
-                table[i] = value;
+
+                ulong Nootch = BitConverter.ToUInt64(DKBytes, 0);
+                string Key = Nootch.ToString();
+
+                byte KBytes = byte.Parse(Key.Substring(0, 3));
+                long Nibble = long.Parse(Key.Substring(3));
+                var CheckSum = new CRC16();
+                byte[] CheckSumBytes = CheckSum.ComputeChecksumBytes(Encoding.ASCII.GetBytes(Nibble.ToString()));
+                byte CSBytes = (byte)(CheckSumBytes[0] + CheckSumBytes[1]);
+                if (CSBytes < 100)
+                {
+                    CSBytes += (byte)127;
+                }
+                if (CSBytes != KBytes) throw new System.ArgumentException("DateKey is invalid.");
+
+                var Provider = new SHA256Managed();
+                byte[] Data = Encoding.ASCII.GetBytes(this._RunTime.ProductName + this._LicensedTo);
+                byte[] Hash = Provider.ComputeHash(Data);
+                int Coef = (Hash[3] * Hash[19]) + 23;
+                var IntheHand = (long)(Nibble / Coef);
+
+                var tDate = new DateTime(2000, 1, 1).AddMinutes(IntheHand);
+                return TimeZone.CurrentTimeZone.ToLocalTime(tDate);
             }
-        }
-        public ushort ComputeChecksum(byte[] data)
-        {
-            ushort crc = 0;
-            for (int i = 0; i < data.Length; ++i)
+            catch
             {
-                byte index = (byte)(crc ^ data[i]);
-                crc = (ushort)((crc >> 8) ^ table[index]);
+                return DateTime.MinValue;
             }
-            return crc;
         }
+        #endregion
 
-        public byte[] ComputeChecksumBytes(byte[] data)
-        {
-            ushort crc = ComputeChecksum(data);
-            byte[] bytes = new byte[2];
-            bytes[0] = (byte)(crc >> 8);
-            bytes[1] = (byte)(crc & 0x00ff);
-
-            return bytes;
-        }
-
+        private static char[] KeyLookup = { '9', 'V', 'R', 'H', 'Y', '2', '8', 'M', 'B', 'A', '4', 'F', 'G', 'X', 'Q', 'K' };
     }
-
-
 }
