@@ -57,17 +57,17 @@ namespace ElveTec.DXLib
 
         private void GenerateWaveformThreadCallback()
         {
-            DXLibAudioWaveform PeakFile = null;
+            DXLibAudioWaveform Waveform = null;
 
             try
             {
 
 
-                PeakFile = new DXLibAudioWaveform(_FileName);
-                PeakFile.Progress += PeakFile_Progress;
-                PeakFile.BuildWaveForm();
+                Waveform = new DXLibAudioWaveform(_FileName);
+                Waveform.Progress += Waveform_Progress;
+                Waveform.BuildWaveForm();
 
-                _Peaks = PeakFile.Peaks;
+                _Peaks = Waveform.Peaks;
                 _WaveformThread = null;
 
                 this.DialogResult = System.Windows.Forms.DialogResult.OK;
@@ -82,17 +82,17 @@ namespace ElveTec.DXLib
             }
             finally
             {
-                if(PeakFile != null)
+                if(Waveform != null)
                 {
-                    PeakFile.Dispose();
+                    Waveform.Dispose();
                 }
             }
         }
 
 
-        void PeakFile_Progress(double obj)
+        void Waveform_Progress(double Progress)
         {
-            this.BeginInvoke(new Action<double>(SetProgress), obj);
+            this.BeginInvoke(new Action<double>(SetProgress), Progress);
         }
 
         void SetProgress(double Progress)

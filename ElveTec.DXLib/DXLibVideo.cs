@@ -351,14 +351,14 @@ namespace ElveTec.DXLib
         {
             if (_Padding != new Padding(-1))
             {
-                DsRect dstRect = new DsRect(new Rectangle(_Padding.Left, _Padding.Top, _VideoSize.Width - _Padding.Horizontal, _VideoSize.Height - _Padding.Vertical));
-                DsRect srcRect = DsRect.FromRectangle(_Container.ClientRectangle);
-                DsError.ThrowExceptionForHR(_VMR9WindowlessControl.SetVideoPosition(dstRect, srcRect));
+                DsRect srcRect = new DsRect(new Rectangle(_Padding.Left, _Padding.Top, _VideoSize.Width - _Padding.Horizontal, _VideoSize.Height - _Padding.Vertical));
+                DsRect dstRect = DsRect.FromRectangle(_Container.ClientRectangle);
+                DsError.ThrowExceptionForHR(_VMR9WindowlessControl.SetVideoPosition(srcRect, dstRect));
             }
             else
             {
-                DsRect srcRect = DsRect.FromRectangle(_Container.ClientRectangle);
-                DsError.ThrowExceptionForHR(_VMR9WindowlessControl.SetVideoPosition(null, srcRect));
+                DsRect dstRect = DsRect.FromRectangle(_Container.ClientRectangle);
+                DsError.ThrowExceptionForHR(_VMR9WindowlessControl.SetVideoPosition(null, dstRect));
             }
         }
         private void CheckVideo()
