@@ -1,5 +1,3 @@
-#define NEW
-
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -443,7 +441,7 @@ namespace Upgrader
 				if (!string.IsNullOrEmpty(this._SpecialSoftware))
 				{
 					XmlNode SpecialSoftwareNode = Doc.CreateElement(XML_SpecialSoftware);
-					SpecialSoftwareNode.InnerText = this._SpecialSoftware.ToString();
+					SpecialSoftwareNode.InnerText = this._SpecialSoftware;
 					Root.AppendChild(SpecialSoftwareNode);
 				}
 

@@ -1,5 +1,3 @@
-#define NEW
-
 using System.Collections.Generic;
 
 using ElveTec.Serialization;

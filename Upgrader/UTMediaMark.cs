@@ -97,13 +97,8 @@ namespace Upgrader
 
         public int CompareTo(object obj)
         {
-            UTMediaMark ObjMark;
-            int Result;
-
-
-            ObjMark = (UTMediaMark)obj;
-
-            Result = _Timestamp.CompareTo(ObjMark._Timestamp);
+            UTMediaMark ObjMark = (UTMediaMark)obj;
+            int Result = _Timestamp.CompareTo(ObjMark._Timestamp);
 
             if (Result == 0) {
                 return -_Action.CompareTo(ObjMark._Action);

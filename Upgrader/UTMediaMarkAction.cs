@@ -62,12 +62,12 @@ namespace Upgrader
         Note
     }
 
+    /// <summary>
+    /// A general object to store the different items in a combobox or listbox.
+    /// Used in the action list, and action combo box (adding marks).
+    /// </summary>
     public class UTMediaMarkActionContainer
     {
-        /// <summary>
-        /// A general object to store the different items in a combobox or listbox.
-        /// Used in the action list, and action combo box (adding marks).
-        /// </summary>
         // Actual action type.
         private UTMediaMarkAction _Action;
         

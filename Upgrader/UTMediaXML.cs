@@ -1,5 +1,3 @@
-#define NEW
-
 using System;
 using System.Collections.Generic;
 using System.Xml;

@@ -1,6 +1,3 @@
-#define NEW
-
-
 using ElveTec.Serialization;
 
 namespace Upgrader

@@ -100,10 +100,10 @@ namespace Upgrader
                 NewConfig.CustomSoftware2 = OldConfig.CustomSoftware2;
 
                 List<Keys> KeyList = new List<Keys>();
-                for (int i = 65; i < 91; i++) { KeyList.Add((Keys)i); }
-                for (int i = 48; i < 58; i++) { KeyList.Add((Keys)i); }
+                for (Keys Key = Keys.A; Key <= Keys.Z; Key++) { KeyList.Add(Key); }
+                for (Keys Key = Keys.D0; Key <= Keys.D9; Key++) { KeyList.Add(Key); }
                 KeyList.Add(Keys.Space);
-                for (int i = 112; i < 124; i++) { KeyList.Add((Keys)i); }
+                for (Keys Key = Keys.F1; Key <= Keys.F12; Key++) { KeyList.Add(Key); }
 
                 try { NewConfig.CustomSoftware1Key = KeyList[OldConfig.CustomSoftware1Key]; }
                 catch { NewConfig.CustomSoftware1Key = Keys.A; }
