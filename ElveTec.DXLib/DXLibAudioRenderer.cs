@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Windows.Forms;
 using DirectShowLib;
-using System.Diagnostics.Contracts;
 
 namespace ElveTec.DXLib
 {

@@ -1,7 +1,3 @@
-using System.Windows.Forms;
-using DirectShowLib;
-using System.Diagnostics.Contracts;
-
 namespace ElveTec.DXLib
 {
     /// <summary>

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using DirectShowLib;
-using System.Diagnostics.Contracts;
 
 namespace ElveTec.DXLib
 {

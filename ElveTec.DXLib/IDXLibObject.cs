@@ -1,7 +1,4 @@
 using System;
-using System.Windows.Forms;
-using DirectShowLib;
-using System.Diagnostics.Contracts;
 
 namespace ElveTec.DXLib
 {

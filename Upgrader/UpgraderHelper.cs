@@ -1,7 +1,4 @@
 using System.IO;
-using System.Windows.Forms;
-using ElveTec.Serialization;
-using System.Xml.Serialization;
 
 namespace Upgrader
 {
